@@ -89,8 +89,9 @@ public class SeldaRelTests
     public void SlotTimerShowsTimeLeftForTheWholeStackAndIdleSlotIsHidden()
     {
         // 0.3 + 2 x 5 x 399 + 0.95 = 3991.25 s
-        Assert.Equal("01:06:31", SlotTimer(ore, 400).Text);
-        Assert.True(SlotTimer(ore, 400).IsVisible);
+        XUiV_Label timer = SlotTimer(ore, 400);
+        Assert.Equal("01:06:31", timer.Text);
+        Assert.True(timer.IsVisible);
 
         XUiC_ItemStack slot = new XUiC_ItemStack();
         slot.timer.IsVisible = true;
