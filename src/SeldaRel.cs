@@ -58,7 +58,7 @@ public class SeldaRel
                                     + timerForSlot 
                                     + 0.95f;
 
-                    ((XUiView)((XUiC_ItemStack)___itemControllers[i]).timer).IsVisible = true;
+                    ((XUiC_ItemStack)___itemControllers[i]).timer.IsVisible = true;
                     ((XUiC_ItemStack)___itemControllers[i]).timer.Text =
                         $"{Mathf.Floor(num/3600f).ToCultureInvariantString("00")}"
                         + $":{Mathf.Floor(num%3600f/60f).ToCultureInvariantString("00")}"
@@ -66,7 +66,7 @@ public class SeldaRel
                 }
                 else
                 {
-                    ((XUiView)((XUiC_ItemStack)___itemControllers[i]).timer).IsVisible = false;
+                    ((XUiC_ItemStack)___itemControllers[i]).timer.IsVisible = false;
                 }
             }
             ___workstationData.GetIsBurning();
@@ -149,7 +149,7 @@ public class SeldaRel
             // The item being processed is covered by the slot timer, so only count - 1 items are
             // added: 5 items at 10s each give 40s here.
             return (num > 0f && _input[slotId].count >= 1) ? 
-                        num * (float)(_input[slotId].count - 1) : 
+                        num * (_input[slotId].count - 1) : 
                         num;
         }
     }
