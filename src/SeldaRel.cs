@@ -82,28 +82,28 @@ public class SeldaRel
                         TileEntityWorkstation tileEntity,
                         int slotId)
         {
-            string[] _materialNames
+            string[] materialNames
                 = AccessTools.Field(
                     typeof(TileEntityWorkstation),
                     "materialNames")
                     .GetValue(tileEntity) as string[];
-            ItemStack[] _input
+            ItemStack[] input
                 = AccessTools.Field(
                     typeof(TileEntityWorkstation), 
                     "input")
                     .GetValue(tileEntity) as ItemStack[];
-            bool[] _isModuleUsed
+            bool[] isModuleUsed
                 = AccessTools.Field(
                     typeof(TileEntityWorkstation), 
                     "isModuleUsed")
                     .GetValue(tileEntity) as bool[];
-            ItemStack[] _tools
+            ItemStack[] tools
                 = AccessTools.Field(
                     typeof(TileEntityWorkstation),
                     "tools")
                     .GetValue(tileEntity) as ItemStack[];
             ItemClass itemClass
-                = ItemClass.GetForId(_input[slotId].itemValue.type);
+                = ItemClass.GetForId(input[slotId].itemValue.type);
 
             float num = 0f;
             if (itemClass != null)
@@ -111,14 +111,14 @@ public class SeldaRel
                 // The time is set only when the item's forge category matches a material name that
                 // has a matching "unit_" item class; otherwise it stays 0 and just the slot timer
                 // is shown.
-                for (int i = 0; i < _materialNames.Length; i++)
+                for (int i = 0; i < materialNames.Length; i++)
                 {
                     if (itemClass.MadeOfMaterial.ForgeCategory != null
                         && itemClass.MadeOfMaterial.ForgeCategory
-                                .EqualsCaseInsensitive(_materialNames[i]))
+                                .EqualsCaseInsensitive(materialNames[i]))
                     {
                         ItemClass unitClass
-                            = ItemClass.GetItemClass("unit_" + _materialNames[i], false);
+                            = ItemClass.GetItemClass("unit_" + materialNames[i], false);
                         if (unitClass != null
                             && unitClass.MadeOfMaterial.ForgeCategory != null)
                         {
@@ -129,12 +129,12 @@ public class SeldaRel
                                     itemClass.MeltTimePerUnit : 1f);
                             // Tool crafting-time modifiers apply only while module 0 is in use,
                             // and each tool's modifier multiplies into the running time in turn.
-                            if (_isModuleUsed[0])
+                            if (isModuleUsed[0])
                             {
-                                for (int j = 0; j < _tools.Length; j++)
+                                for (int j = 0; j < tools.Length; j++)
                                 {
                                     float value = 1f;
-                                    _tools[j].itemValue.ModifyValue(null, null,
+                                    tools[j].itemValue.ModifyValue(null, null,
                                         PassiveEffects.CraftingTime,
                                         ref num, ref value, 
                                         FastTags.Parse(itemClass.Name), true);
@@ -148,8 +148,8 @@ public class SeldaRel
             
             // The item being processed is covered by the slot timer, so only count - 1 items are
             // added: 5 items at 10s each give 40s here.
-            return (num > 0f && _input[slotId].count >= 1) ? 
-                        num * (_input[slotId].count - 1) : 
+            return (num > 0f && input[slotId].count >= 1) ? 
+                        num * (input[slotId].count - 1) : 
                         num;
         }
     }
