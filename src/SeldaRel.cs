@@ -54,15 +54,15 @@ public class SeldaRel
                     // The current item's remaining timer plus the time for the rest of the stack;
                     // the 0.95 pushes the floored seconds up, so 0.3s left shows 00:00:01 instead
                     // of 00:00:00.
-                    float num = GetTotalTime(___workstationData.TileEntity, i) 
+                    float timeLeft = GetTotalTime(___workstationData.TileEntity, i) 
                                     + timerForSlot 
                                     + 0.95f;
 
                     ((XUiC_ItemStack)___itemControllers[i]).timer.IsVisible = true;
                     ((XUiC_ItemStack)___itemControllers[i]).timer.Text =
-                        $"{Mathf.Floor(num/3600f).ToCultureInvariantString("00")}"
-                        + $":{Mathf.Floor(num%3600f/60f).ToCultureInvariantString("00")}"
-                        + $":{Mathf.Floor(num%60f).ToCultureInvariantString("00")}";
+                        $"{Mathf.Floor(timeLeft/3600f).ToCultureInvariantString("00")}"
+                        + $":{Mathf.Floor(timeLeft%3600f/60f).ToCultureInvariantString("00")}"
+                        + $":{Mathf.Floor(timeLeft%60f).ToCultureInvariantString("00")}";
                 }
                 else
                 {
@@ -105,7 +105,7 @@ public class SeldaRel
             ItemClass itemClass
                 = ItemClass.GetForId(input[slotId].itemValue.type);
 
-            float num = 0f;
+            float timePerItem = 0f;
             if (itemClass != null)
             {
                 // The time is set only when the item's forge category matches a material name that
@@ -124,7 +124,7 @@ public class SeldaRel
                         {
                             // Base time is weight times melt time per unit, with 1 used when no
                             // per-unit melt time is set.
-                            num = itemClass.GetWeight()
+                            timePerItem = itemClass.GetWeight()
                                   * ((itemClass.MeltTimePerUnit > 0f) ? 
                                     itemClass.MeltTimePerUnit : 1f);
                             // Tool crafting-time modifiers apply only while module 0 is in use,
@@ -136,9 +136,9 @@ public class SeldaRel
                                     float value = 1f;
                                     tools[j].itemValue.ModifyValue(null, null,
                                         PassiveEffects.CraftingTime,
-                                        ref num, ref value, 
+                                        ref timePerItem, ref value, 
                                         FastTags.Parse(itemClass.Name), true);
-                                    num *= value;
+                                    timePerItem *= value;
                                 }
                             }
                         }
@@ -148,9 +148,9 @@ public class SeldaRel
             
             // The item being processed is covered by the slot timer, so only count - 1 items are
             // added: 5 items at 10s each give 40s here.
-            return (num > 0f && input[slotId].count >= 1) ? 
-                        num * (input[slotId].count - 1) : 
-                        num;
+            return (timePerItem > 0f && input[slotId].count >= 1) ? 
+                        timePerItem * (input[slotId].count - 1) : 
+                        timePerItem;
         }
     }
 
